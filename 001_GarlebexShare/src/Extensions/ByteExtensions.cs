@@ -19,9 +19,8 @@ namespace Garlebex.Share.Extensions
             Bit[] _localBits = new Bit[8];
             for (int i = 0; i < _localBits.Length; i++)
             {
-                // Holds the masked value, not 0 or 1. 0x05 gives 1, 0, 4, 0, 0, 0, 0, 0 before the
-                // cast.
-                _localBits[i] = (Bit)(byte)(target & n);
+                // Each entry is the bit itself, 0 or 1: 0x05 gives 1, 0, 1, 0, 0, 0, 0, 0.
+                _localBits[i] = (Bit)(byte)((target & n) >> i);
                 n = n << 1;
             }
             return _localBits;
