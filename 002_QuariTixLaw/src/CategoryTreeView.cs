@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using Garlebex.Forms.Controls;
+using Garlebex.Share.Controls;
 using System.Drawing;
 using System.ComponentModel;
 
@@ -81,7 +81,7 @@ namespace QuariTix.Law
 		{
 			Nodes.Clear();
 			// Id 0 asks the store for the top-level categories.
-			List <CategoryInfo > items = CategoryTree.GetCategories(0);
+			List <CategoryInfo > items = DataProvider.GetCategories(0);
 			foreach (CategoryInfo item in items)
 			{
 				AddCategory(null, item);
@@ -100,7 +100,7 @@ namespace QuariTix.Law
 			thisNode.Tag = item;
 			thisNode.ImageIndex = 2;
 			// One store query per node, recursing to any depth.
-			List<CategoryInfo> items = CategoryTree.GetCategories(item .ID);
+			List<CategoryInfo> items = DataProvider.GetCategories(item .ID);
 			foreach (CategoryInfo item2 in items)
 			{
 				AddCategory(thisNode, item2);

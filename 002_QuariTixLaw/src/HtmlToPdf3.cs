@@ -10,8 +10,8 @@ namespace QuariTix.Law {
 			PdfWriter.GetInstance(doc, new FileStream(fileName, FileMode.OpenOrCreate));
 			doc.Open();
 			var styles = new StyleSheet();
-			var hw = new HTMLWorker(doc);
-			hw.SetStyleSheet(styles);
+			var hw = new HtmlWorker(doc);
+			hw.Style = styles;
 			// Only the first file returned by GetFiles is converted, because the loop breaks after
 			// one parse. Text is read in the system's ANSI code page.
 			var fs = Directory.GetFiles(path, "*.html");

@@ -180,7 +180,7 @@ namespace QuariTix.Law {
                     article.BackgroundImage = hits.Doc(startIndex).Get("bg");
                     article.BodyHtml = hits.Doc(startIndex).Get("body");
                     article.CID = int.Parse(hits.Doc(startIndex).Get("cid"));
-                    article.CName = CategoryTree.GetCategory(article.CID).Name;
+                    article.CName = DataProvider.GetCategoryByID(article.CID).Name;
                     // Highlights with the raw keyword, not the boosted query string, so the
                     // markers match the user's words rather than the "^n.0" syntax.
                     article.Html = highlighter.GetBestFragment(originalQ, article.BodyHtml);
@@ -211,7 +211,7 @@ namespace QuariTix.Law {
                 article.CID = int.Parse(hits.Doc(i).Get("cid"));
                 // Any article with an unknown or unparseable category throws here and aborts the
                 // whole listing, unlike Search, which skips it.
-                article.CName = CategoryTree.GetCategory(article.CID).Name;
+                article.CName = DataProvider.GetCategoryByID(article.CID).Name;
                 article.Title = hits.Doc(i).Get("title");
                 article.Time = hits.Doc(i).Get("time");
                 article.Keywords = hits.Doc(i).Get("keywords");

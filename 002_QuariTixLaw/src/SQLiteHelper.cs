@@ -225,9 +225,9 @@ namespace QuariTix.Law {
 		                                      int        currentIndex,
 		                                      out int    count) {
 				var dt = new DataTable();
-				// count covers the whole table and ignores filter.
+				// count covers the rows that filter selects, over all pages.
 				count = System.Convert.ToInt32(
-					ExecuteScalar(connectionString, "select count(*) from " +  tableName)
+					ExecuteScalar(connectionString, "select count(*) from " +  tableName + " where " + filter)
 				);
 				// For example, pageSize 20 and currentIndex 3 give offset 40, which returns rows
 				// 41 to 60.
