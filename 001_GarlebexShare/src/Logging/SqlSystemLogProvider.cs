@@ -149,11 +149,11 @@ namespace Garlebex.Share.Logging
 
                 SqlHelper.MakeInParam(command, "@PageIndex", SqlDbType.Int, 4, pageIndex);
                 SqlHelper.MakeInParam(command, "@PageSize", SqlDbType.Int, 4, pageSize);
-                // The window covers one whole day, from midnight to one millisecond before the
-                // next midnight, e.g. D 00:00:00.000 through D 23:59:59.999. The time part of date
-                // is ignored.
+                // The window covers one whole day, from midnight to the last SQL datetime tick
+                // before the next midnight, e.g. D 00:00:00.000 through D 23:59:59.997 (.999 would
+                // round up to the next midnight). The time part of date is ignored.
                 SqlHelper.MakeInParam(command, "@BeginTime", SqlDbType.DateTime, 8, date.Date);
-                SqlHelper.MakeInParam(command, "@EndTime", SqlDbType.DateTime, 8, date.Date.AddDays(1).AddMilliseconds(-1));
+                SqlHelper.MakeInParam(command, "@EndTime", SqlDbType.DateTime, 8, date.Date.AddDays(1).AddMilliseconds(-3));
                 // When false, rowCount is returned as 0 instead of the @RowCount output.
                 SqlHelper.MakeInParam(command, "@IsGetRowCount", SqlDbType.Bit, 1, getRowCount);
                 SqlHelper.MakeOutParam(command, "@RowCount", SqlDbType.Int, 4);
@@ -212,10 +212,10 @@ namespace Garlebex.Share.Logging
                     CommandType.StoredProcedure);
 
                 DateTime firstDayOfMonth = new DateTime(month.Year, month.Month, 1);
-                // Last instant of the month is the first day of the next month minus one
-                // millisecond, e.g. the 28th at 23:59:59.999 for a 28-day month. The day and time
-                // of month are ignored.
-                DateTime lastDayOfMonth = firstDayOfMonth.AddMonths(1).AddMilliseconds(-1);
+                // Last instant of the month is the last SQL datetime tick before the next month,
+                // e.g. the 28th at 23:59:59.997 for a 28-day month. The day and time of month are
+                // ignored.
+                DateTime lastDayOfMonth = firstDayOfMonth.AddMonths(1).AddMilliseconds(-3);
 
                 SqlHelper.MakeInParam(command, "@BeginTime", SqlDbType.DateTime, 8, firstDayOfMonth);
                 SqlHelper.MakeInParam(command, "@EndTime", SqlDbType.DateTime, 8, lastDayOfMonth);
