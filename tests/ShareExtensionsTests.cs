@@ -56,12 +56,12 @@ namespace Tests
             Assert.Same(this, seen);
             Assert.Same(EventArgs.Empty, args);
 
-            EventHandler<ThreadExceptionEventArgsWithDefault> typed = (s, e) => args = e;
+            EventHandler<CustomEventArgs> typed = (s, e) => args = e;
             typed.Raise(this);
-            Assert.IsType<ThreadExceptionEventArgsWithDefault>(args);
+            Assert.IsType<CustomEventArgs>(args);
         }
 
-        public class ThreadExceptionEventArgsWithDefault : EventArgs { }
+        public class CustomEventArgs : EventArgs { }
 
         [Fact]
         public void GetControlsAndAllWalkNestedItems()

@@ -114,7 +114,7 @@ namespace Lucene.Net.Documents
 {
     public class Field
     {
-        public enum Store { YES, NO }
+        public enum Store { YES }
         public enum Index { TOKENIZED, UN_TOKENIZED }
 
         private readonly Real.Documents.Field field;

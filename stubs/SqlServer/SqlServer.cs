@@ -132,10 +132,7 @@ namespace SqlServer
             ack.Write(new byte[] { 0x74, 0x00, 0x00, 0x04 });
             ack.BVarChar("Microsoft SQL Server");
             ack.Write(new byte[] { 14, 0, 0, 0 });
-            byte[] body = ack.ToArray();
-            tokens.Write((byte)0xAD);
-            tokens.Write((ushort)body.Length);
-            tokens.Write(body);
+            tokens.Token(0xAD, ack);
             tokens.Done(0xFD, 0, 0);
             return tokens.ToArray();
         }
@@ -152,10 +149,7 @@ namespace SqlServer
             error.BVarChar("SqlServer");
             error.BVarChar("");
             error.Write(1);
-            byte[] body = error.ToArray();
-            tokens.Write((byte)0xAA);
-            tokens.Write((ushort)body.Length);
-            tokens.Write(body);
+            tokens.Token(0xAA, error);
             tokens.Done(0xFD, 0x0002, 0);
             return tokens.ToArray();
         }
@@ -287,6 +281,17 @@ namespace SqlServer
             public Tokens() : base(new MemoryStream(), Encoding.Unicode) { }
 
             public byte[] ToArray() { return ((MemoryStream)BaseStream).ToArray(); }
+
+            /// <summary>
+            /// A token whose body starts with its length.
+            /// </summary>
+            public void Token(byte token, Tokens body)
+            {
+                byte[] bytes = body.ToArray();
+                Write(token);
+                Write((ushort)bytes.Length);
+                Write(bytes);
+            }
 
             public void BVarChar(string text)
             {

@@ -15,7 +15,6 @@ namespace Garlebex.Share.Logging
     /// <summary>
     /// 一条系统日志。
     /// </summary>
-    [Serializable]
     public class SystemLog
     {
         public int ID { get; set; }
