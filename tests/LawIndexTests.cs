@@ -82,6 +82,12 @@ namespace Tests
             var article = IndexProvider.SearchByCategory(categories[1].ID).First();
             Assert.Equal(article.BodyHtml, article.Html);
             Assert.Equal("合同法", article.CName);
+
+            // Each search closes the index files that it opened.
+            int open = Directory.GetFileSystemEntries("/proc/self/fd").Length;
+            for (int i = 0; i < 20; i++)
+                IndexProvider.SearchByCategory(categories[1].ID);
+            Assert.InRange(Directory.GetFileSystemEntries("/proc/self/fd").Length, 0, open + 5);
         }
 
         [Fact]
@@ -98,8 +104,9 @@ namespace Tests
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, "article.html"), "<html><body><p>Contract Law</p><p>Article 8: a contract binds the parties.</p></body></html>");
             string pdf = Path.Combine(folder, "article.pdf");
-            File.Delete(pdf);
+            File.WriteAllBytes(pdf, new byte[100000]);
             new HtmlToPdf3().HTMLToPdf(folder, pdf);
+            Assert.EndsWith("%%EOF", File.ReadAllText(pdf).TrimEnd());
 
             var pdftotext = Process.Start(new ProcessStartInfo("pdftotext", pdf + " -") { RedirectStandardOutput = true, UseShellExecute = false });
             string text = pdftotext.StandardOutput.ReadToEnd();

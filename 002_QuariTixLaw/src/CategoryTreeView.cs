@@ -112,9 +112,8 @@ namespace QuariTix.Law
             if (SelectedCategory != null && SelectedCategory.ID == id)
                 return;
             TreeNode node = FindTreeNode(Nodes, id);
-            // An unknown id raises nothing here, but the assignment below clears the selection,
-            // and setting a node raises NodeClick again via OnAfterSelect.
-            OnNodeClick(new TreeViewEventArgs(node));
+            // An unknown id clears the selection and raises nothing; setting a node raises
+            // NodeClick once, via OnAfterSelect.
             this.SelectedNode = node;
         }
 		

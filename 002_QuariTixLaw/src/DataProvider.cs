@@ -64,12 +64,11 @@ namespace QuariTix.Law
 			}
 			catch (Exception ex)
 			{
-				// Errors go only to debug output, so the caller cannot tell a failed query from
-				// one that returned no rows.
+				// The error goes to debug output and on to the caller, so a failed query is not
+				// taken for one that returned no rows.
 				Debug.WriteLine(ex.Message);
-
+				throw;
 			}
-			return new List<T>();
 		}
 	}
 }

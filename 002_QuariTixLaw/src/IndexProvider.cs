@@ -220,6 +220,7 @@ namespace QuariTix.Law {
                 article.Html = article.BodyHtml;
                 list.Add(article);
             }
+            searcher.Close();
             return list;
         }
 
