@@ -9,9 +9,9 @@ namespace Tests
 {
     public class ImageExtensionTests
     {
-        static Bitmap Filled(int width, int height, Color color)
+        static Bitmap Filled(int width, int height, Color color, PixelFormat format = PixelFormat.Format24bppRgb)
         {
-            var bmp = new Bitmap(width, height, PixelFormat.Format24bppRgb);
+            var bmp = new Bitmap(width, height, format);
             using (var g = Graphics.FromImage(bmp))
                 g.Clear(color);
             return bmp;
@@ -94,7 +94,7 @@ namespace Tests
             AssertRgb(255, 17, 129, contrast.GetPixel(0, 0));
             Assert.False(contrast.Contrast(101));
 
-            var source = Filled(2, 2, Color.FromArgb(255, 0, 0));
+            var source = Filled(2, 2, Color.FromArgb(255, 0, 0), PixelFormat.Format32bppArgb);
             var negative = (Bitmap)source.Negative();
             AssertRgb(0, 255, 255, negative.GetPixel(1, 0));
             AssertRgb(255, 0, 0, source.GetPixel(1, 0));
@@ -122,14 +122,24 @@ namespace Tests
             AssertRgb(90, 90, 90, dot.KiSharpen(0).GetPixel(2, 2));
 
             var laplace = (Bitmap)dot.Sharpen();
-            AssertRgb(255, 255, 255, laplace.GetPixel(1, 1));
-            AssertRgb(0, 0, 0, laplace.GetPixel(0, 0));
+            AssertRgb(255, 255, 255, laplace.GetPixel(2, 2));
+            AssertRgb(0, 0, 0, laplace.GetPixel(1, 1));
 
-            var relief = (Bitmap)Filled(4, 4, Color.FromArgb(60, 60, 60)).Relief();
-            AssertRgb(128, 128, 128, relief.GetPixel(0, 0));
+            // Each pixel less its lower-right neighbour, plus 128; rows of 3 pixels are padded.
+            var bump = Filled(3, 3, Color.FromArgb(100, 100, 100));
+            bump.SetPixel(1, 1, Color.FromArgb(150, 150, 150));
+            var relief = (Bitmap)bump.Relief();
+            AssertRgb(78, 78, 78, relief.GetPixel(0, 0));
+            AssertRgb(128, 128, 128, relief.GetPixel(1, 0));
+            AssertRgb(178, 178, 178, relief.GetPixel(1, 1));
+            AssertRgb(100, 100, 100, relief.GetPixel(2, 1));
 
-            var grain = (Bitmap)Filled(6, 6, Color.Green).Atomization();
-            AssertRgb(0, 128, 0, grain.GetPixel(3, 3));
+            // Grain takes each inner pixel from one below and to the right, so the top row keeps its own.
+            var stripe = Filled(10, 10, Color.White);
+            for (int x = 0; x < 10; x++) stripe.SetPixel(x, 0, Color.Red);
+            var grain = (Bitmap)stripe.Atomization();
+            for (int i = 0; i < 100; i++)
+                Assert.Equal((i < 10 ? Color.Red : Color.White).ToArgb(), grain.GetPixel(i % 10, i / 10).ToArgb());
 
             var light = (Bitmap)Filled(11, 11, Color.FromArgb(10, 10, 10)).Light();
             AssertRgb(230, 230, 230, light.GetPixel(5, 5));
@@ -163,7 +173,10 @@ namespace Tests
 
             using (var image = Image.FromStream(new MemoryStream(bmp.ToBytes())))
                 AssertRgb(255, 0, 0, ((Bitmap)image).GetPixel(4, 4));
-            Assert.NotEmpty(ImageExtension.ToString(bmp));
+            Assert.Equal("BM", System.Text.Encoding.ASCII.GetString(bmp.ToBytes(), 0, 2));
+            Assert.Equal("PNG", System.Text.Encoding.ASCII.GetString(bmp.ToBytes(ImageFormat.Png), 1, 3));
+            using (var image = Image.FromStream(new MemoryStream(System.Convert.FromBase64String(bmp.ToBase64String()))))
+                AssertRgb(255, 0, 0, ((Bitmap)image).GetPixel(4, 4));
         }
 
         static ImageCodecInfo FindCodec(ImageFormat format)

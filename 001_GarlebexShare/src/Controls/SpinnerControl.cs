@@ -30,10 +30,13 @@ namespace Garlebex.Share.Controls
             }
         }
         /// <summary>
-        /// Each call creates and starts a new timer. With 8 lines, a full turn takes 800 ms.
+        /// Each call replaces the previous timer with a new one and starts it. With 8 lines, a full
+        /// turn takes 800 ms.
         /// </summary>
         public void Start()
         {
+            if (timer != null)
+                timer.Dispose();
             timer = new Timer();
             timer.Interval = 100;
             timer.Tick += timer_Tick;

@@ -468,11 +468,11 @@ namespace Garlebex.Share.Extensions
         /// <returns></returns>
         public static byte[] ToBytes(this Image image, ImageFormat format)
         {
-            ImageConverter convert = new ImageConverter();
-
-            byte[] bytes = (byte[])convert.ConvertTo(image, typeof(byte[]));
-
-            return bytes;
+            using (var stream = new System.IO.MemoryStream())
+            {
+                image.Save(stream, format);
+                return stream.ToArray();
+            }
         }
 
         /// <summary>
@@ -556,7 +556,7 @@ namespace Garlebex.Share.Extensions
         /// 将Image转换为Base64字符串
         /// </summary>
         /// <returns></returns>
-        public static string ToString(this Bitmap bitmap)
+        public static string ToBase64String(this Bitmap bitmap)
         {
             try
             {
@@ -631,12 +631,11 @@ namespace Garlebex.Share.Extensions
         {
             try
             {
-                // The work is done on a clone, so the source image keeps its pixels. Locking with
-                // the clone's own PixelFormat while stepping 3 bytes per pixel assumes a 24bpp
-                // image.
+                // The work is done on a clone, so the source image keeps its pixels. It is locked
+                // as 24bpp whatever its own format, to match the 3 bytes stepped per pixel.
                 Bitmap tempimg = (Bitmap)image.Clone();
                 Rectangle imgRect = new Rectangle(0, 0, tempimg.Width, tempimg.Height);
-                BitmapData imgData = tempimg.LockBits(imgRect, ImageLockMode.ReadWrite, tempimg.PixelFormat);
+                BitmapData imgData = tempimg.LockBits(imgRect, ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
                 int offset = imgData.Stride - tempimg.Width * 3; //偏移值偏移值
                 byte* scanOne = (byte*)imgData.Scan0.ToPointer(); //初始位置指针
                 for (int i = 0; i < tempimg.Height - 1; i++)  
@@ -644,7 +643,7 @@ namespace Garlebex.Share.Extensions
                     for (int j = 0; j < tempimg.Width - 1; j++)
                     {
                         //获取相邻两像素点
-                        byte* scanTwo = (byte*)(scanOne + offset) + 3;
+                        byte* scanTwo = (byte*)(scanOne + imgData.Stride) + 3;
                         // The difference is centred on 128, so equal neighbours give mid grey.
                         // Example: 200 against 150 gives 178.
                         int iTB = scanOne[0] - scanTwo[0] + 128;
@@ -667,7 +666,8 @@ namespace Garlebex.Share.Extensions
                         scanOne += 3;
                     }
 
-                    scanOne += offset;
+                    // The last pixel of the row is not processed, so it is skipped with the padding.
+                    scanOne += offset + 3;
                 }
                 tempimg.UnlockBits(imgData);
                 return tempimg;
@@ -688,11 +688,11 @@ namespace Garlebex.Share.Extensions
         {
             try
             {
-                // A clone is inverted so the caller's bitmap is not changed. Stepping 3 bytes per
-                // pixel assumes the clone is 24bpp.
+                // A clone is inverted so the caller's bitmap is not changed. It is locked as 24bpp,
+                // to match the 3 bytes stepped per pixel.
                 var tempimg = (Bitmap)image.Clone();
                 var imgRect = new Rectangle(0, 0, tempimg.Width, tempimg.Height);
-                var imgData = tempimg.LockBits(imgRect, ImageLockMode.ReadWrite, tempimg.PixelFormat);
+                var imgData = tempimg.LockBits(imgRect, ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
                 int offset = imgData.Stride - tempimg.Width * 3; //初始偏移值 
 
                 var scanOne = (byte*)imgData.Scan0; //初始位置指针
@@ -745,8 +745,8 @@ namespace Garlebex.Share.Extensions
         }
 
         /// <summary>
-        /// This method changes the bitmap in place, while GrayScale calls it on a clone. It assumes
-        /// 3 bytes per pixel, because it locks with the bitmap's own format.
+        /// This method changes the bitmap in place, while GrayScale calls it on a clone. It locks the
+        /// bitmap as 24bpp whatever its own format, to match the 3 bytes stepped per pixel.
         /// </summary>
         public static unsafe void BackAndWhite(this Bitmap image)
         {
@@ -754,7 +754,7 @@ namespace Garlebex.Share.Extensions
             // 0) becomes 0.299 * 255 ≈ 76 in all three bytes.
             var choice = 2;
             var imgRect = new Rectangle(0, 0, image.Width, image.Height);
-            var imgData = image.LockBits(imgRect, ImageLockMode.ReadWrite, image.PixelFormat);
+            var imgData = image.LockBits(imgRect, ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
             int offset = imgData.Stride - image.Width * 3; //初始偏移值 
             var scanOne = (byte*)imgData.Scan0.ToPointer(); //初始位置指针
             for (int y = 0; y < image.Height; y++)
@@ -960,7 +960,7 @@ namespace Garlebex.Share.Extensions
                         g = g < 0 ? 0 : g;
                         b = b > 255 ? 255 : b;
                         b = b < 0 ? 0 : b;
-                        newImage.SetPixel(x - 1, y - 1, Color.FromArgb(r, g, b));
+                        newImage.SetPixel(x, y, Color.FromArgb(r, g, b));
                     }
                 }
                 return newImage;
@@ -1126,15 +1126,15 @@ namespace Garlebex.Share.Extensions
                 int width = image.Width;
                 Bitmap tempImg = (Bitmap)image.Clone();
                 Rectangle imgRect = new Rectangle(0, 0, tempImg.Width, tempImg.Height);
-                BitmapData imgData = tempImg.LockBits(imgRect, ImageLockMode.ReadWrite, tempImg.PixelFormat);
-                int offset = imgData.Stride - tempImg.Width * 3;
+                BitmapData imgData = tempImg.LockBits(imgRect, ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
                 byte* pOne = (byte*)imgData.Scan0.ToPointer();
                 Random ran = new Random();
                 int i, j, iMid, jMid, rndR;
                 // The loops skip the outer row and column on each side.
                 for (i = 1; i < tempImg.Height - 1; i++)  
                 {
-                    pOne += offset;
+                    // Each row starts from its own first pixel; the step below moves on to column 1.
+                    pOne = (byte*)imgData.Scan0.ToPointer() + i * imgData.Stride;
                     for (j = 1; j < tempImg.Width - 1; j++) 
                     {
                         pOne += 3;
@@ -1145,7 +1145,7 @@ namespace Garlebex.Share.Extensions
                         if (jMid >= width) jMid = width - 1;
                         if (iMid >= height) iMid = height - 1;
 
-                        byte* pOther = (byte*)(pOne + 3 * (jMid - j) + (iMid - i) * offset);
+                        byte* pOther = (byte*)(pOne + 3 * (jMid - j) + (iMid - i) * imgData.Stride);
                         pOne[0] = pOther[0];
                         pOne[1] = pOther[1];
                         pOne[2] = pOther[2];
@@ -1384,6 +1384,8 @@ namespace Garlebex.Share.Extensions
                                                                 0, 0, w, h, GraphicsUnit.Pixel, ia);
                     System.Threading.Thread.Sleep(50);
                 }
+                ia.Dispose();
+                tempimg.Dispose();
             }
             catch (Exception ex)
             {
@@ -1446,6 +1448,8 @@ namespace Garlebex.Share.Extensions
                     g.DrawImage(image, new Rectangle(0, 0, w, h), 0, 0, w, h, GraphicsUnit.Pixel, ia);
                     System.Threading.Thread.Sleep(20);
                 }
+                ia.Dispose();
+                g.Dispose();
             }
             catch (Exception ex)
             {

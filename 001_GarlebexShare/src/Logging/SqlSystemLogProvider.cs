@@ -78,7 +78,7 @@ namespace Garlebex.Share.Logging
             config.Remove("applicationName");
 
             // 初始化 connectionString 属性
-            string connectionStringName = config["connectionStringName"];
+            connectionStringName = config["connectionStringName"];
             // Only the name is configured here; the actual string comes from the connectionStrings
             // section.
             if (string.IsNullOrEmpty(connectionStringName))
