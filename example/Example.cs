@@ -46,7 +46,7 @@ namespace QuariTix.Law.Example
 			File.WriteAllText(Path.Combine(folder, "article.html"),
 				"<html><body><h1>Contract Law, Article 8</h1><p>A contract established according to law is legally binding on the parties.</p></body></html>");
 			string pdf = Path.Combine(folder, "article.pdf");
-			new HtmlToPdf3().HTMLToPdf(folder, pdf);
+			new HtmlToPdf().HTMLToPdf(folder, pdf);
 			Console.WriteLine("PDF: {0} ({1} bytes)", pdf, new FileInfo(pdf).Length);
 			#endregion
 

@@ -105,7 +105,7 @@ namespace Tests
             File.WriteAllText(Path.Combine(folder, "article.html"), "<html><body><p>Contract Law</p><p>Article 8: a contract binds the parties.</p></body></html>");
             string pdf = Path.Combine(folder, "article.pdf");
             File.WriteAllBytes(pdf, new byte[100000]);
-            new HtmlToPdf3().HTMLToPdf(folder, pdf);
+            new HtmlToPdf().HTMLToPdf(folder, pdf);
             Assert.EndsWith("%%EOF", File.ReadAllText(pdf).TrimEnd());
 
             var pdftotext = Process.Start(new ProcessStartInfo("pdftotext", pdf + " -") { RedirectStandardOutput = true, UseShellExecute = false });

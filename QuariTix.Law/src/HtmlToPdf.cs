@@ -4,7 +4,7 @@ using iTextSharp.text;
 using iTextSharp.text.pdf;
 using iTextSharp.text.html.simpleparser;
 namespace QuariTix.Law {
-	public class HtmlToPdf3 {
+	public partial class HtmlToPdf {
 		public void HTMLToPdf(string path,string fileName) {
 			var doc = new Document();
 			var output = new FileStream(fileName, FileMode.Create);
