@@ -126,7 +126,7 @@ namespace QuariTix.Law
 
         private static bool IsNullOrDBNull(object obj)
         {
-            return (obj is DBNull || string.IsNullOrEmpty(obj.ToString())) ? true : false;
+            return obj is DBNull || string.IsNullOrEmpty(obj.ToString());
         }
 
         #region data reader helpers

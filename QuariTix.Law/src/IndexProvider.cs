@@ -79,8 +79,7 @@ namespace QuariTix.Law {
         public static int IndexString(string indexDir, HtmlDoc article) {
             Document doc = PopulateDocument(article);
             writer.AddDocument(doc);
-            int numIndexed = writer.DocCount();
-            return numIndexed;
+            return writer.DocCount();
         }
 
 
@@ -164,8 +163,8 @@ namespace QuariTix.Law {
             // beyond the last page yields an empty list while recCount still holds the full hit
             // count.
             int startIndex = (pageNo - 1) * pageLen;
-            SimpleHTMLFormatter fr = new SimpleHTMLFormatter("<font color=\"red\">", "</font>");
-            var highlighter = new Highlighter(fr, new Segment());        // 实例化高亮器
+            SimpleHTMLFormatter formatter = new SimpleHTMLFormatter("<font color=\"red\">", "</font>");
+            var highlighter = new Highlighter(formatter, new Segment());        // 实例化高亮器
             highlighter.FragmentSize = 8000; //摘要最大长度，当所有内容大于次设置时内容会被截取
             // Stops after one page or at the last hit, whichever comes first. A failed hit is
             // skipped but still advances startIndex, so a page can hold fewer than pageLen
@@ -242,16 +241,16 @@ namespace QuariTix.Law {
             return words;
         }
 
-        public static string GetKeyWordsSplitBySpace(string keywords, PanGuTokenizer ktTokenizer) {
+        public static string GetKeyWordsSplitBySpace(string keywords, PanGuTokenizer tokenizer) {
             StringBuilder result = new StringBuilder();
-            ICollection<WordInfo> words = ktTokenizer.SegmentToWordInfos(keywords);
+            ICollection<WordInfo> words = tokenizer.SegmentToWordInfos(keywords);
             foreach (var word in words) {
                 if (word == null) {
                     continue;
                 }
                 // Each segmented word becomes a boosted query term, weight 3 to the power of its
                 // rank, truncated to int. A word of rank 2 gives "法律^9.0"; rank 0 gives "^1.0".
-                result.AppendFormat("{0}^{1}.0 ", word.Word, (int)Math.Pow(3, (double)word.Rank));
+                result.AppendFormat("{0}^{1}.0 ", word.Word, (int)Math.Pow(3, word.Rank));
             }
             return result.ToString().Trim();
         }

@@ -53,7 +53,7 @@ namespace QuariTix.Law {
 		                                  CommandType commandType,
 		                                  params SqliteParameter[] cmdParms) {
 			var cmd   = new SqliteCommand();
-			var trans = (SqliteTransaction)null;
+			SqliteTransaction trans = null;
 			// PrepareCommand opens the connection if needed and, because useTrans is true, starts
 			// a ReadCommitted transaction that it hands back through trans.
 			PrepareCommand(cmd, conn, ref trans, true, commandType, commandText, cmdParms);
@@ -113,8 +113,7 @@ namespace QuariTix.Law {
 			if (conn.State == ConnectionState.Closed) conn.Open();
 			try{
 				// This is the first column of the first row, or null when there are no rows.
-				var val = (object)cmd.ExecuteScalar();
-				return val;
+				return cmd.ExecuteScalar();
 			} finally {
 				conn.Close();
 			}
@@ -169,8 +168,7 @@ namespace QuariTix.Law {
 			if (conn.State == ConnectionState.Closed) conn.Open();
 				// CloseConnection ties the connection's lifetime to the reader, so the caller must
 				// dispose the reader to release the database.
-				var reader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
-				return reader;
+				return cmd.ExecuteReader(CommandBehavior.CloseConnection);
 		}
 		#endregion
 
@@ -232,8 +230,8 @@ namespace QuariTix.Law {
 				// For example, pageSize 20 and currentIndex 3 give offset 40, which returns rows
 				// 41 to 60.
 				var start = (currentIndex - 1) * pageSize;
-				var ssql = "select " + columns + " from " + tableName + " where " + filter + " order by " + order + " limit " + pageSize + " offset " + start + " ";
-				var reader = ExecuteReader(connectionString, ssql);
+				var sql = "select " + columns + " from " + tableName + " where " + filter + " order by " + order + " limit " + pageSize + " offset " + start + " ";
+				var reader = ExecuteReader(connectionString, sql);
 				try {
 					if (reader !=  null) dt.Load(reader);
 				} finally {

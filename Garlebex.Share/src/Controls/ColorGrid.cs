@@ -73,25 +73,25 @@ namespace Garlebex.Share.Controls
 
             // Integer division. With Width 443, RowHeadersWidth 40 and 8 columns, each column is
             // 50 px, and the control later shrinks to 40 + 8 * 50 = 440.
-            int cellXSise = (this.Width - dataGrid.RowHeadersWidth) / dataGrid.ColumnCount;
+            int cellXSize = (this.Width - dataGrid.RowHeadersWidth) / dataGrid.ColumnCount;
             for (int x = 0; x < dataGrid.ColumnCount; x++)
             {               
                 dataGrid.Columns[x].HeaderText = columnHeaderText(x);
-                dataGrid.Columns[x].Width = cellXSise;
+                dataGrid.Columns[x].Width = cellXSize;
             }
 
             // Read after the header texts are set, because the column header height sizes itself
             // to them.
-            int cellYSise = (this.Height - dataGrid.ColumnHeadersHeight) / dataGrid.RowCount;
+            int cellYSize = (this.Height - dataGrid.ColumnHeadersHeight) / dataGrid.RowCount;
             for (int y = 0; y < dataGrid.RowCount; y++)
             {
                 rows[y]= rowHeaderText(y);
-                dataGrid.Rows[y].Height = cellYSise;
+                dataGrid.Rows[y].Height = cellYSize;
             }        
 
             // Resizing to whole cells removes the leftover pixels from the divisions.
-            this.Width = dataGrid.RowHeadersWidth + cellXSise * dataGrid.ColumnCount;
-            this.Height = dataGrid.ColumnHeadersHeight + cellYSise * dataGrid.RowCount;
+            this.Width = dataGrid.RowHeadersWidth + cellXSize * dataGrid.ColumnCount;
+            this.Height = dataGrid.ColumnHeadersHeight + cellYSize * dataGrid.RowCount;
         }
 
         /// <summary>

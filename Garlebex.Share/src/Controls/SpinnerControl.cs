@@ -70,7 +70,7 @@ namespace Garlebex.Share.Controls
             double centerX = this.Width / 2;
             double centerY = this.Height / 2;
             // Keeps the spokes 5 px inside the smaller side.
-            double radius = (double)Math.Min(this.Width / 2, this.Height / 2) - 5;
+            double radius = Math.Min(this.Width / 2, this.Height / 2) - 5;
             double halfLines = (double)lines / 2;
             for (int i = 0; i < lines; ++i)
             {
@@ -78,7 +78,7 @@ namespace Garlebex.Share.Controls
                 double alphaLine = 0.7 * radius;
                 // Adding lines keeps the modulus non-negative. With 8 lines and current 0, spoke 7
                 // gets 7/8 (alpha 223) and spoke 0 gets 0, so the current spoke is invisible.
-                double alpha = (double)((i + lines - current) % lines) / (double)lines;
+                double alpha = (double)((i + lines - current) % lines) / lines;
                 Color color = Color.FromArgb((int)(alpha * 255), 0, 0, 0);
                 Pen pen = new Pen(color);
                 pen.Width = 2;

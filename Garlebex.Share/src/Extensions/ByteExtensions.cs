@@ -16,14 +16,14 @@ namespace Garlebex.Share.Extensions
         public static Bit[] Bits(this byte target)
         {
             int n = 1;
-            Bit[] _localBits = new Bit[8];
-            for (int i = 0; i < _localBits.Length; i++)
+            Bit[] bits = new Bit[8];
+            for (int i = 0; i < bits.Length; i++)
             {
                 // Each entry is the bit itself, 0 or 1: 0x05 gives 1, 0, 1, 0, 0, 0, 0, 0.
-                _localBits[i] = (Bit)(byte)((target & n) >> i);
+                bits[i] = (Bit)((target & n) >> i);
                 n = n << 1;
             }
-            return _localBits;
+            return bits;
         }
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace Garlebex.Share.Extensions
                 ms.Write(data, 0, data.Length);
                 ms.Seek(0, SeekOrigin.Begin);
 
-                result = (object)bf.Deserialize(ms);
+                result = bf.Deserialize(ms);
             }
             catch
             {

@@ -315,7 +315,7 @@ namespace Garlebex.Share.Extensions
             {
                 for (int x = 0; x < nWidth; x++)
                 {
-                    nVal = (Int32)(p[0] + nBrightness);
+                    nVal = p[0] + nBrightness;
 
                     if (nVal < 0) nVal = 0;
                     if (nVal > 255) nVal = 255;
@@ -397,7 +397,7 @@ namespace Garlebex.Share.Extensions
                     B = p[2];
 
                     // 红  
-                    pixel = ((double)B / 255.0);
+                    pixel = B / 255.0;
                     pixel -= 0.5;
                     pixel *= contrast;
                     pixel += 0.5;
@@ -411,7 +411,7 @@ namespace Garlebex.Share.Extensions
                     p[2] = (Byte)pixel;
 
                     // 绿  
-                    pixel = (double)G / 255.0;
+                    pixel = G / 255.0;
                     pixel -= 0.5;
                     pixel *= contrast;
                     pixel += 0.5;
@@ -426,7 +426,7 @@ namespace Garlebex.Share.Extensions
                     p[1] = (Byte)pixel;
 
                     // 蓝  
-                    pixel = (double)R / 255.0;
+                    pixel = R / 255.0;
                     pixel -= 0.5;
                     pixel *= contrast;
                     pixel += 0.5;
@@ -732,8 +732,7 @@ namespace Garlebex.Share.Extensions
         {
             try
             {
-                Image tempimg = (Image)image.Clone();
-                var bitmap = (Bitmap)tempimg;
+                var bitmap = (Bitmap)image.Clone();
                 bitmap.BackAndWhite();
                 return bitmap;
             }
